@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using SYVOTIX.SSIS.Processor.IO;
 using SYVOTIX.SSIS.Processor.Process;
 using SYVOTIX.SSIS.Processor.Security;
 

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using Microsoft.SqlServer.Dts.Runtime;
+using Application = Microsoft.SqlServer.Dts.Runtime.Application;
 
 namespace SYVOTIX.SSIS.Processor.GUI
 {

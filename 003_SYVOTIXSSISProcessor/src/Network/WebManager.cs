@@ -9,7 +9,7 @@ namespace SYVOTIX.SSIS.Processor.Network
 	{
 		public static void OpenUrl(string url)
 		{
-			Process.Start("IExplore.exe", url);
+			System.Diagnostics.Process.Start("IExplore.exe", url);
 		}
 
 		/// <summary>

@@ -5,6 +5,7 @@ using System.Xml.XPath;
 using System.Windows.Forms;
 
 using Microsoft.SqlServer.Dts.Runtime;
+using Application = Microsoft.SqlServer.Dts.Runtime.Application;
 
 namespace SYVOTIX.SSIS.Processor.Process
 {

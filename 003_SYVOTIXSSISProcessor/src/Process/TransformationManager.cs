@@ -5,7 +5,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Xsl;
-using SYVOTIX.SSIS.Processor.Files;
+using SYVOTIX.SSIS.Processor.IO;
 using SYVOTIX.SSIS.Processor.Resource;
 using SYVOTIX.SSIS.Processor.Security;
 
