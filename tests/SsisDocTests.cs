@@ -49,5 +49,54 @@ namespace SSISDocumenter.Tests
             Assert.Equal(0, new Arguments(new string[0]).Count);
             Assert.Equal(0, new Arguments().Count);
         }
+
+        [Fact]
+        public void OnePackageGivesItsPageAndStyleSheet()
+        {
+            string folder = Packages.NewFolder();
+            string package = Packages.Copy(folder, "Orders.dtsx");
+
+            Run("-i=" + package, "-o=" + folder + "/Doc");
+
+            string page = File.ReadAllText(Path.Combine(folder, "Doc", "Orders.dtsx.html"));
+            foreach (string text in new[] { "Generated with Demo Version of SSIS Documenter", "Loads the orders", "Warehouse",
+                "Data Source=DW01;Initial Catalog=Orders;", "BatchId", "Clear stage", "Copy orders", "Notify", "Failure",
+                "Order source", "Order table", "Check the warehouse first", "Runs in parallel" })
+                Assert.Contains(text, page);
+            Assert.Contains("Styles/style.css", page);
+            Assert.True(File.Exists(Path.Combine(folder, "Doc", "Styles", "style.css")));
+        }
+
+        [Fact]
+        public void AFolderOfPackagesGivesPagesAndAnIndex()
+        {
+            string folder = Packages.NewFolder();
+            Packages.Copy(folder, "First.dtsx");
+            Packages.Copy(folder, "Second.dtsx");
+            File.WriteAllText(Path.Combine(folder, "Notes.txt"), "not a package");
+
+            string output = Run("-i=" + folder + "/*.dtsx", "-o=" + folder + "/Doc");
+
+            Assert.Contains("Second.dtsx package", output);
+            string index = File.ReadAllText(Path.Combine(folder, "Doc", "index.html"));
+            Assert.Contains("url('First.dtsx.html')", index);
+            Assert.Contains("url('Second.dtsx.html')", index);
+            Assert.DoesNotContain("Notes", index);
+            Assert.Contains(">Register<", index);
+            Assert.Contains("Copy orders", File.ReadAllText(Path.Combine(folder, "Doc", "Second.dtsx.html")));
+        }
+
+        [Fact]
+        public void APasswordLoadsThePackageThroughTheRuntime()
+        {
+            string folder = Packages.NewFolder();
+            string package = Packages.Copy(folder, "Secured.dtsx", 2);
+
+            Run("-i=" + package, "-p=Secret", "-o=" + folder);
+
+            string page = File.ReadAllText(Path.Combine(folder, "Secured.dtsx.html"));
+            Assert.Contains("Copy orders", page);
+            Assert.Contains("Runs in parallel", page);
+        }
     }
 }

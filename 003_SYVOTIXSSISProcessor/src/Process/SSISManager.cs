@@ -126,7 +126,7 @@ namespace SYVOTIX.SSIS.Processor.Process
 
             string processedXml = PackagePreprocessor.PreprocessXml(package);
             // Transform and save the generated HTML
-            TransformationManager.Transform(processedXml, "WI.SSIS.Processor.xslt.SSISTransform.xslt", outputFile);
+            TransformationManager.Transform(processedXml, "SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt", outputFile);
 
             // Update the visual studio solution to include generated document
             UpdateSolution((Solution)applicationInstance.Solution, projectItem.ContainingProject, outputFile);

@@ -16,9 +16,9 @@ namespace SYVOTIX.SSIS.Processor.Resource
         #region Properties
 
         // Assembly
-        public const string ASSEMBLY_NAME = "WI.SSIS.Processor";
+        public const string ASSEMBLY_NAME = "SYVOTIX.SSIS.Processor";
         // Transform
-        public const string SSIS_TRANSFORM = "WI.SSIS.Processor.xslt.SSISTransform.xslt";
+        public const string SSIS_TRANSFORM = "SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt";
      
         // Get Resource as string.
         public static string GetResource(string name)
@@ -92,8 +92,8 @@ namespace SYVOTIX.SSIS.Processor.Resource
         /// <returns>Formatted resource name</returns>
         private static string FileNameFromResource(string resourceName)
         {
-            // Expects names of the form "WI.SSIS.Processor.<path>.<ext>". Example:
-            // "WI.SSIS.Processor.xslt.images.logo.png" gives "xslt.images.logo.png", then the
+            // Expects names of the form "SYVOTIX.SSIS.Processor.<path>.<ext>". Example:
+            // "SYVOTIX.SSIS.Processor.xslt.images.logo.png" gives "xslt.images.logo.png", then the
             // extension "png", then the base name "xslt.images.logo".
             string tempResourceName = resourceName.Substring(ASSEMBLY_NAME.Length + 1);
             string extention = tempResourceName.Substring(tempResourceName.LastIndexOf('.') + 1);
