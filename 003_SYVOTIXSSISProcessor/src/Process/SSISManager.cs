@@ -103,6 +103,9 @@ namespace SYVOTIX.SSIS.Processor.Process
             // Loads the package through the SSIS runtime, which is where the password prompt and
             // protection-level messages come from.
             string packageXml = GetPackageXml(package);
+            // A refused package (empty XML) is not documented, and nothing is opened.
+            if (String.IsNullOrEmpty(packageXml))
+                return string.Empty;
 
             // Retrieve the working directory
             string directory = FileManager.GetParentFolder(package);
