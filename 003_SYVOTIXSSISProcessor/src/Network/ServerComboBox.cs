@@ -8,6 +8,7 @@ namespace SYVOTIX.SSIS.Processor.Network
 	{
 		private Servers servers;
 		private bool autoRefresh;
+		private bool refreshing = false;
 
 		/// <summary>
 		/// Setting the type or domain re-lists servers only when AutoRefresh is on, so setting both
@@ -63,6 +64,10 @@ namespace SYVOTIX.SSIS.Processor.Network
 		public override void Refresh()
 		{
 			base.Refresh ();
+			// Mono's ComboBox calls Refresh() itself, from its constructor (before servers is
+			// set), Items.Clear() and EndUpdate(): the list is filled once.
+			if (servers == null || refreshing) return;
+			refreshing = true;
 
 			// Suppresses redrawing while the list is cleared and refilled.
 			this.BeginUpdate();
@@ -72,6 +77,7 @@ namespace SYVOTIX.SSIS.Processor.Network
 				this.Items.Add(server);
 			
 			this.EndUpdate();
+			refreshing = false;
 		}
 	}
 }
