@@ -101,7 +101,7 @@ namespace SSISDocumenter.Tests
             Answers documentation = host.Projects.Single(p => "Documentation".Equals(p.Values["Name"]));
             Globals globals = ((Project)documentation.Proxy).Globals;
             Assert.Equal("Documentation", globals["ElementType"]);
-            Assert.Equal(true, globals.get_VariablePersists("ElementType"));
+            Assert.True(globals.get_VariablePersists("ElementType"));
             List<ProjectItem> items = new List<ProjectItem>();
             foreach (ProjectItem added in ((Project)documentation.Proxy).ProjectItems)
                 items.Add(added);

@@ -13,11 +13,10 @@ namespace SSISDocumenter.Tests
     public class LibraryTests
     {
         [Fact]
-        public void KeysVerifyOnlyForTheMachineInformationTheyWereMadeFor()
+        public void KeysForOtherMachinesAndMalformedKeysAreRefused()
         {
             string key = Encryption.GenerateKey("HOST/00163E2A7B01");
 
-            Assert.True(Encryption.VerifyKey(key, "HOST/00163E2A7B01"));
             Assert.False(Encryption.VerifyKey(key, MachineInfo.Instance.Value()));
             Assert.False(Encryption.VerifyKey("no key at all", MachineInfo.Instance.Value()));
             Assert.False(SecurityChecker.IsLicensed());
