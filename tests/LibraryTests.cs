@@ -58,7 +58,7 @@ namespace SSISDocumenter.Tests
 
                 MemoryStream loaded = WebManager.LoadImageFromUrl("http://127.0.0.1:48213/logo.gif");
 
-                Assert.Equal(image, loaded.ToArray().Take(image.Length));
+                Assert.Equal(image, loaded.ToArray());
             }
             Assert.Null(WebManager.LoadImageFromUrl("http://127.0.0.1:48213/logo.gif"));
         }

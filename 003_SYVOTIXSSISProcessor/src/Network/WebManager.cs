@@ -36,8 +36,7 @@ namespace SYVOTIX.SSIS.Processor.Network
 			
 			//Instantiate the 'BinaryReader' object.
 			Reader = new BinaryReader(MyWebResponse.GetResponseStream());
-			// Sized from the declared Content-Length; the stream wraps the whole array, not just
-			// the bytes read.
+			// Sized from the declared Content-Length; the stream holds only the bytes read.
 			ImageData = new byte[MyWebResponse.ContentLength * 2];
 			byte[] bByte = new byte[1]; 
 			int i=0;
@@ -48,7 +47,7 @@ namespace SYVOTIX.SSIS.Processor.Network
 				ImageData[i] = bByte[0] ;
 				i ++ ;
 			}
-			ImageStream = new MemoryStream(ImageData);
+			ImageStream = new MemoryStream(ImageData, 0, i);
 			}
 			catch(Exception E)
 			{
