@@ -13,13 +13,6 @@ namespace SYVOTIX.SSIS.Processor.Network
 		Workstation = 0x00000001,
 		Server = 0x00000002,
 		SqlServer = 0x00000004,
-		DomainController = 0x00000008,
-		BackupDomainController = 0x00000010,
-		TimeSource = 0x00000020,
-		PrintQueueServer = 0x00000200,
-		DialInServer = 0x00000400,
-		Unix = 0x00000800,
-		ServerNT = 0x00008000,
 		All = 0xFFFFFFFF
 	}
 
