@@ -87,6 +87,26 @@ namespace SSISDocumenter.Tests
         }
 
         [Fact]
+        public void WithoutAnOutputFolderThePagesGoIntoDocs()
+        {
+            string folder = Packages.NewFolder();
+            Packages.Copy(folder, "First.dtsx");
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                Run("-i=*.dtsx");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(current);
+            }
+
+            Assert.Contains("url('First.dtsx.html')", File.ReadAllText(Path.Combine(folder, "Docs", "index.html")));
+            Assert.True(File.Exists(Path.Combine(folder, "Docs", "First.dtsx.html")));
+        }
+
+        [Fact]
         public void APasswordLoadsThePackageThroughTheRuntime()
         {
             string folder = Packages.NewFolder();

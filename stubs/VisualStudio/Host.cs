@@ -180,6 +180,11 @@ namespace VisualStudio
             object text = null;
             connect.QueryStatus(COMMAND, vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref status, ref text);
             Console.WriteLine("QueryStatus: {0}", status);
+            if ((status & vsCommandStatus.vsCommandStatusEnabled) == 0)
+            {
+                Console.WriteLine("The command is disabled, so it is not run.");
+                return;
+            }
 
             bool handled = false;
             object variantIn = null, variantOut = null;

@@ -42,6 +42,8 @@ namespace SsisDoc
         {
             // read /i - input package
             string packageName = arguments["i"];
+            // read /o - output folder for documentation, the Docs subfolder by default
+            string outPath = arguments["o"] ?? "Docs";
             
             if (packageName.IndexOf("*") >= 0 )
             {
@@ -57,8 +59,8 @@ namespace SsisDoc
 
                 // Guarantees a trailing backslash so file names and "index.html" can be appended
                 // directly, e.g. "c:\temp\Doc" becomes "c:\temp\Doc\".
-                string outputFolder = string.Format("{0}{1}",arguments["o"], 
-                                     arguments["o"].EndsWith(@"\") ? "" : @"\");
+                string outputFolder = string.Format("{0}{1}",outPath, 
+                                     outPath.EndsWith(@"\") ? "" : @"\");
 
                 foreach (FileInfo file in inDir.GetFiles(inPattern))
                 {
@@ -96,7 +98,7 @@ namespace SsisDoc
                 // read /o - output folder for documentation
 
                 string outputFile = string.Format("{0}\\{1}.html",
-                                    arguments["o"], packageName);
+                                    outPath, packageName);
 
                 PrintFormat("Processing {0} package ...", packageName);
             
