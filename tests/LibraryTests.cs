@@ -72,7 +72,7 @@ namespace SSISDocumenter.Tests
 
             WebManager.OpenUrl("http://127.0.0.1/help.html");
 
-            for (int i = 0; i < 50 && !File.Exists("IExplore.log"); i++)
+            for (int i = 0; i < 50 && !(File.Exists("IExplore.log") && File.ReadAllText("IExplore.log").Contains("\n")); i++)
                 Thread.Sleep(100);
             Assert.Equal("http://127.0.0.1/help.html", File.ReadAllText("IExplore.log").Trim());
         }
