@@ -28,6 +28,7 @@ namespace SSISDocumenter.Tests
         [Theory]
         [InlineData()]
         [InlineData("-h", "-i=Missing.dtsx")]
+        [InlineData("-o=Doc")]
         public void UsageIsPrintedAndNothingProcessed(params string[] args)
         {
             string output = Run(args);
@@ -38,14 +39,15 @@ namespace SSISDocumenter.Tests
         [Fact]
         public void ArgumentsFollowTheParserRules()
         {
-            Arguments arguments = new Arguments(new[] { "-a=b", "--C:d", "/e", "f", "-switch", "-a=again", "-q='My Pwd'", "lone" });
+            Arguments arguments = new Arguments(new[] { "-a=b", "--C:d", "/e", "f", "-switch", "-a=again", "-q='My Pwd'", "lone", "/o", @"c:\temp" });
             Assert.Equal("b", arguments["a"]);
             Assert.Equal("d", arguments["c"]);
             Assert.Equal("f", arguments["e"]);
             Assert.Equal("true", arguments["switch"]);
             Assert.Equal("My Pwd", arguments["q"]);
             Assert.Null(arguments["lone"]);
-            Assert.Equal(5, arguments.Count);
+            Assert.Equal(@"c:\temp", arguments["o"]);
+            Assert.Equal(6, arguments.Count);
             Assert.Equal(0, new Arguments(new string[0]).Count);
             Assert.Equal(0, new Arguments().Count);
         }

@@ -11,9 +11,9 @@ namespace SsisDoc
     {
         internal static void HandleCommand(SYVOTIX.SSISDoc.Params.Arguments arguments)
         {
-            // With no arguments, or with -h present in any form, only the usage text is printed
-            // and nothing is processed.
-            if (arguments.Count == 0 || arguments["h"] != null)
+            // With no arguments, without -i, or with -h present in any form, only the usage text
+            // is printed and nothing is processed.
+            if (arguments.Count == 0 || arguments["h"] != null || arguments["i"] == null)
             {
                 Usage();
                 return;

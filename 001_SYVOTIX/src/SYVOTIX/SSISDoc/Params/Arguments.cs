@@ -61,7 +61,9 @@ namespace SYVOTIX.SSISDoc.Params
 			string[] 		Parts;
 			foreach(string Txt in Args) 
 			{
-				Parts = Spliter.Split(Txt,3);
+				// After a name without a value, a word without a name prefix is that value whole,
+				// so a value such as "c:\temp" is not split at its colon.
+				Parts = Parameter != null && !Regex.IsMatch(Txt, @"^-{1,2}|^/") ? new string[] { Txt } : Spliter.Split(Txt,3);
                 switch (Parts.Length)
                 {
                     case 1: // no parameter name found
