@@ -55,8 +55,9 @@ namespace SYVOTIX.SSIS.Documenter
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception exception)
 			{
+				MessageBox.Show(exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 		private void AddCommand(DTE2 app)
