@@ -136,16 +136,19 @@ namespace SSISDocumenter.Tests
             Assert.Contains("Copy orders", File.ReadAllText(Page("Secured.dtsx")));
         }
 
-        [Fact]
-        public void APackageEncryptedWithTheUserKeyIsRefused()
+        [Theory]
+        [InlineData(4, "The package is encrypted. Please set Protection Level to 'Don't Save Sensitive' in order to generate Documentation")]
+        // Encrypted whole with a password, and the prompt cancelled.
+        [InlineData(3, "Unable to decrypt package with the password provided. Try to remove encryption for documenting this package.")]
+        public void APackageThatCannotBeReadIsRefused(int level, string message)
         {
-            Packages.Copy(folder, "Locked.dtsx", 4);
+            Packages.Copy(folder, "Locked.dtsx", level);
             Connect();
             host.Select("Locked.dtsx");
 
-            Exec(dialog => messages.Add(Host.Message(dialog)));
+            Exec(dialog => { if (!(dialog is PasswordPrompt)) messages.Add(Host.Message(dialog)); });
 
-            Assert.Equal(new[] { "The package is encrypted. Please set Protection Level to 'Don't Save Sensitive' in order to generate Documentation" }, messages);
+            Assert.Equal(new[] { message }, messages);
             Assert.False(File.Exists(Page("Locked.dtsx")));
         }
     }

@@ -51,15 +51,19 @@ namespace SSISDocumenter.Tests
             Assert.Equal(new[] { "Connections", "Control Flow", "Data Flows" }, Texts(root).Take(3));
             Assert.StartsWith("Created With Evaluation Version", root.Nodes[3].Text);
             Assert.Equal(new[] { "Warehouse(Order store)" }, Texts(root.Nodes[0]));
-            // Tasks that a constraint leads to are drawn only under the task before them.
-            DataNode first = root.Nodes[1].Nodes.Cast<DataNode>().Single();
+            // Tasks that a constraint leads to are drawn only under the task or container before them.
+            DataNode loop = root.Nodes[1].Nodes.Cast<DataNode>().Single();
+            Assert.Equal("Wait for files", loop.Text);
+            Assert.Equal("containerforloop.gif", loop.IconFile);
+            DataNode first = loop.Nodes[0];
             Assert.Equal("Clear stage (Empties the stage)", first.Text);
             DataNode copy = first.Nodes[0];
             Assert.Equal(Color.Green, copy.LineColor);
             Assert.Equal("Notify", copy.Nodes[0].Text);
             Assert.Equal(Color.Red, copy.Nodes[0].LineColor);
-            // A data flow lists the components that have no input.
+            // A data flow lists the components that have no input, each over those its paths lead to.
             Assert.Equal(new[] { "Order source (OLE DB Source)" }, Texts(root.Nodes[2].Nodes[0]));
+            Assert.Equal(new[] { "Order table (OLE DB Destination)" }, Texts(root.Nodes[2].Nodes[0].Nodes[0]));
         }
 
         [Fact]
@@ -101,10 +105,15 @@ namespace SSISDocumenter.Tests
         public void TreeGeneratorGivesEachNodeARowAndARelativeIndex()
         {
             DataNode grandChild = Node("c"), second = Node("d");
-            DataNode root = Node("a", Node("b", grandChild), second);
+            // A wide label before narrower ones still sets the picture's width.
+            DataNode wide = Node(new string('b', 200), grandChild);
+            DataNode root = Node("a", wide, second);
 
             using (TreeGenerator generator = new TreeGenerator(8, 8, 24, 24))
+            {
                 generator.InitializeXYCoordinates(root);
+                Assert.True(generator.GetImageWidth() > wide.X + wide.TextWidth);
+            }
 
             Assert.Equal(new[] { "1", "1.1", "1.1.1", "1.2" }, new[] { root, root.Nodes[0], grandChild, second }.Select(n => n.RelativeIndex));
             Assert.Equal(new[] { 24, 48, 72 }, new[] { root.Nodes[0], grandChild, second }.Select(n => n.Y));

@@ -37,6 +37,19 @@ namespace SSISDocumenter.Tests
         }
 
         [Fact]
+        public void EachTransformUsesTheStylesheetItNames()
+        {
+            string folder = Packages.NewFolder();
+            string xml = File.ReadAllText(Packages.Copy(folder, "Orders.dtsx"));
+
+            TransformationManager.TransformXml(xml, TRANSFORM, folder);
+            Assert.Contains("Package Orders", File.ReadAllText(Path.Combine(folder, "index.html")));
+
+            TransformationManager.TransformXml(xml, "Missing.xslt", folder);
+            Assert.Contains("ArgumentNullException", File.ReadAllText(Path.Combine(folder, "index.html")));
+        }
+
+        [Fact]
         public void PreprocessUnescapesOnlyAngleBrackets()
         {
             Assert.Equal("<a>&amp;&quot;</a>", PackagePreprocessor.Preprocess("&lt;a&gt;&amp;&quot;&lt;/a&gt;"));

@@ -27,9 +27,31 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         {
             foreach (XmlElement component in pipeline.SelectNodes("components/component"))
                 ComponentMetaDataCollection.Add(new ComponentMetaData(component));
+            // A path joins the output and the input that it names by id.
+            foreach (XmlElement element in pipeline.SelectNodes("paths/path"))
+            {
+                Path path = new Path();
+                foreach (IDTSComponentMetaData100 component in ComponentMetaDataCollection)
+                {
+                    foreach (IDTSOutput100 output in component.OutputCollection)
+                        if (output.ID.ToString() == element.GetAttribute("startId"))
+                            path.StartPoint = output;
+                    foreach (IDTSInput100 input in component.InputCollection)
+                        if (input.ID.ToString() == element.GetAttribute("endId"))
+                            path.EndPoint = input;
+                }
+                PathCollection.Add(path);
+            }
         }
 
         public List<IDTSComponentMetaData100> ComponentMetaDataCollection { get; } = new List<IDTSComponentMetaData100>();
+        public List<IDTSPath100> PathCollection { get; } = new List<IDTSPath100>();
+    }
+
+    internal class Path : IDTSPath100
+    {
+        public IDTSOutput100 StartPoint { get; set; }
+        public IDTSInput100 EndPoint { get; set; }
     }
 
     internal class ComponentMetaData : IDTSComponentMetaData100
@@ -42,7 +64,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
             foreach (XmlElement input in component.SelectNodes("inputs/input"))
                 inputs.Add(new Input { ID = int.Parse(input.GetAttribute("id")) });
             foreach (XmlElement output in component.SelectNodes("outputs/output"))
-                outputs.Add(new Output { SynchronousInputID = int.Parse(output.GetAttribute("synchronousInputId")) });
+                outputs.Add(new Output { ID = int.Parse(output.GetAttribute("id")), SynchronousInputID = int.Parse(output.GetAttribute("synchronousInputId")) });
         }
 
         private readonly Collection100 inputs = new Collection100();
@@ -62,6 +84,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
 
     internal class Output : IDTSOutput100
     {
+        public int ID { get; set; }
         public int SynchronousInputID { get; set; }
     }
 

@@ -44,16 +44,28 @@ namespace Microsoft.SqlServer.Dts.Runtime
 
     public class Executables : List<Executable> { }
 
-    public class TaskHost : Executable
+    /// <summary>
+    /// What tasks and containers have in common.
+    /// </summary>
+    public abstract class DtsContainer : Executable
     {
         public string Name { get; set; }
         public string Description { get; set; }
         public string CreationName { get; set; }
+    }
+
+    public class TaskHost : DtsContainer
+    {
         /// <summary>
         /// A MainPipe for a data flow task, otherwise null.
         /// </summary>
         public object InnerObject { get; set; }
     }
+
+    // The containers; the tasks inside them are not read.
+    public class Sequence : DtsContainer { }
+    public class ForLoop : DtsContainer { }
+    public class ForEachLoop : DtsContainer { }
 
     public class Package
     {
@@ -80,14 +92,21 @@ namespace Microsoft.SqlServer.Dts.Runtime
             foreach (XmlElement element in root.SelectNodes("DTS:Executable", Dtsx.Names))
             {
                 XmlElement pipeline = (XmlElement)element.SelectSingleNode("DTS:ObjectData/pipeline", Dtsx.Names);
-                Executables.Add(new TaskHost
-                {
-                    ID = Dtsx.Property(element, "DTSID"),
-                    Name = Dtsx.Property(element, "ObjectName"),
-                    Description = Dtsx.Property(element, "Description"),
-                    CreationName = Dtsx.Property(element, "CreationName"),
-                    InnerObject = pipeline == null ? null : new MainPipe(pipeline)
-                });
+                string creationName = Dtsx.Property(element, "CreationName");
+                DtsContainer executable;
+                if (creationName == "STOCK:SEQUENCE")
+                    executable = new Sequence();
+                else if (creationName == "STOCK:FORLOOP")
+                    executable = new ForLoop();
+                else if (creationName == "STOCK:FOREACHLOOP")
+                    executable = new ForEachLoop();
+                else
+                    executable = new TaskHost { InnerObject = pipeline == null ? null : new MainPipe(pipeline) };
+                executable.ID = Dtsx.Property(element, "DTSID");
+                executable.Name = Dtsx.Property(element, "ObjectName");
+                executable.Description = Dtsx.Property(element, "Description");
+                executable.CreationName = creationName;
+                Executables.Add(executable);
             }
 
             foreach (XmlElement element in root.SelectNodes("DTS:PrecedenceConstraint", Dtsx.Names))

@@ -219,10 +219,11 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 			try {
 
                     bmp = (System.Drawing.Bitmap)ResourceProvider.GetImage(node.IconResource);
-                    // The resized copy is never disposed here; only the bitmap from the resource
-                    // provider is released in the finally block.
+                    // The resized copy is released once drawn, and the bitmap from the resource
+                    // provider in the finally block.
                     System.Drawing.Bitmap l_bmp = new System.Drawing.Bitmap(bmp, new System.Drawing.Size(16, 16));
                     g.DrawImage(l_bmp, l_x, l_y);
+                    l_bmp.Dispose();
 
 			}catch (System.Exception excep) {
                     
@@ -296,6 +297,7 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 			Pen l_fillpen = new Pen(l_brushcolor,(float)1);
 
 			g.DrawPath(l_gradpen,l_path);
+			l_path.Dispose();
 
 			// Lines in the fill color drawn over the band's top and bottom edges, so the path
 			// outline does not show through as a line across the box.

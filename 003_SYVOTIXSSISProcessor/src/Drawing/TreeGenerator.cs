@@ -73,10 +73,8 @@ namespace SYVOTIX.SSIS.Processor.Drawing
                         {
                             //Set the Text Width and Text Height
                             SetTextSize(parentNode);
-                            // Overwrites the maximum rather than comparing with it, so MaxCurrentX
-                            // holds the right edge of the last labelled node reached, not the
-                            // widest one.
-                            MaxCurrentX = l_XValue + parentNode.TextWidth;
+                            // MaxCurrentX holds the right edge of the widest labelled node.
+                            if (l_XValue + parentNode.TextWidth > MaxCurrentX) MaxCurrentX = l_XValue + parentNode.TextWidth;
                         }
 
 				for (int indx=0;indx < parentNode.Nodes.Count ;indx ++) {

@@ -123,6 +123,7 @@ namespace SYVOTIX.SSIS.Processor.GUI
 				treeGenerator.DrawNodes(graphics, treeRoot);
 				graphics.Dispose();
 				bitmap.Save(fileName, ImageFormat.Gif);
+				bitmap.Dispose();
 			}
 		}
 
@@ -345,7 +346,8 @@ namespace SYVOTIX.SSIS.Processor.GUI
 		{
 			string rtn = "taskwmidatareader.gif";
 			// Checks run in order and the first match wins. IndexOf must be greater than 0, so a
-			// match at the very start of the creation name does not count. Unmatched names get
+			// match at the very start of the creation name does not count, except for the loop
+			// containers, whose creation names start with "STOCK:". Unmatched names get
 			// "taskwmidatareader.gif".
 			if (taskID.IndexOf(".Package.") > 0)
 				return "package.gif";
@@ -403,9 +405,9 @@ namespace SYVOTIX.SSIS.Processor.GUI
 				return "taskDbMaintenanceShrink.gif";
 			if (taskID.IndexOf(".DbMaintenanceUpdateStatisticsTask") > 0)
 				return "taskDbMaintenanceUpdateStatistics.gif";
-			if (taskID.IndexOf("STOCK:FORLOOP") > 0)
+			if (taskID.IndexOf("STOCK:FORLOOP") >= 0)
 				return "containerforloop.gif";
-			if (taskID.IndexOf("STOCK:FOREACHLOOP") > 0)
+			if (taskID.IndexOf("STOCK:FOREACHLOOP") >= 0)
 				return "containerforeachloop.gif";
 
 			return rtn;
@@ -414,11 +416,10 @@ namespace SYVOTIX.SSIS.Processor.GUI
 		private static Microsoft.SqlServer.Dts.Runtime.TaskHost FindTask
 			(string taskName, Package package)
 		{
-			// Every executable is cast to TaskHost, so this expects the package to hold only
-			// TaskHost executables.
+			// Only TaskHost executables are matched; containers are passed over.
 			foreach (Microsoft.SqlServer.Dts.Runtime.Executable E in
 				package.Executables)
-				if (((Microsoft.SqlServer.Dts.Runtime.TaskHost)E).Name.Equals
+				if (E is Microsoft.SqlServer.Dts.Runtime.TaskHost && ((Microsoft.SqlServer.Dts.Runtime.TaskHost)E).Name.Equals
 					(taskName))
 					return (Microsoft.SqlServer.Dts.Runtime.TaskHost)E;
 			return null;
@@ -546,12 +547,11 @@ namespace SYVOTIX.SSIS.Processor.GUI
 
 		private static bool HasParent(string taskName, Package package)
 		{
-			// Tasks are matched by name, not by object. Constrained executables that are not
-			// TaskHosts are ignored.
+			// Tasks and containers are matched by name, not by object.
 			foreach (PrecedenceConstraint PC in package.PrecedenceConstraints)
-				if (PC.ConstrainedExecutable is TaskHost)
+				if (PC.ConstrainedExecutable is DtsContainer)
 				{
-					TaskHost host = (TaskHost) PC.ConstrainedExecutable;
+					DtsContainer host = (DtsContainer) PC.ConstrainedExecutable;
 					if (host.Name.Equals(taskName))
 						return true;
 				}
@@ -564,10 +564,10 @@ namespace SYVOTIX.SSIS.Processor.GUI
 			{
 				// Tasks that are the target of any precedence constraint are left out here. They
 				// are reached through LoadChildren from the task that precedes them.
-				if (HasParent(((TaskHost) E).Name, package))
+				if (HasParent(((DtsContainer) E).Name, package))
 					continue;
 				// its not the first record, skip it...
-				TaskConstraint taskContraint = new TaskConstraint((TaskHost) E);
+				TaskConstraint taskContraint = new TaskConstraint((DtsContainer) E);
 				LoadChildren(taskContraint, package);
 				tasks.Add(taskContraint);
 			}
@@ -581,7 +581,7 @@ namespace SYVOTIX.SSIS.Processor.GUI
 			{
 				// Only executables whose creation name contains ".Pipeline" after the first
 				// character, and whose inner object is a MainPipe, count as data flows.
-				if (((TaskHost) E).CreationName.IndexOf(".Pipeline") <= 0)
+				if (((DtsContainer) E).CreationName.IndexOf(".Pipeline") <= 0)
 					continue;
 				// not a pipeline
 				if (!(((TaskHost) E).InnerObject is MainPipe))
@@ -612,11 +612,11 @@ namespace SYVOTIX.SSIS.Processor.GUI
 			{
 				// Every constraint leaving this task by name adds a child. The constraint is kept
 				// as Relation so the connector can be coloured by its outcome.
-				if (!((TaskHost) pc.PrecedenceExecutable).Name.Equals
+				if (!((DtsContainer) pc.PrecedenceExecutable).Name.Equals
 					(task.Task.Name))
 					continue;
 				TaskConstraint child = 
-					new TaskConstraint((TaskHost) pc.ConstrainedExecutable);
+					new TaskConstraint((DtsContainer) pc.ConstrainedExecutable);
 				child.Relation = pc;
 				LoadChildren(child, package);
 				task.Children.Add(child);
@@ -629,10 +629,10 @@ namespace SYVOTIX.SSIS.Processor.GUI
 			foreach (IDTSOutput100 output in 
 				transform.Component.OutputCollection)
 			{
-				// Each output names the input it feeds by ID. The component that owns that input
-				// becomes a child, and outputs whose ID matches no input are skipped.
+				// The path that leaves each output names the input it feeds. The component that
+				// owns that input becomes a child, and outputs that no path leaves are skipped.
 				IDTSComponentMetaData100 component = InputComponent
-					(output.SynchronousInputID, pipe);
+					(PathEndID(output.ID, pipe), pipe);
 				if (component == null)
 					continue;
 				// downstream component
@@ -640,6 +640,15 @@ namespace SYVOTIX.SSIS.Processor.GUI
 				LoadChildren(newTransform, pipe);
 				transform.Children.Add(newTransform);
 			}
+		}
+
+		private static int PathEndID(int outputID, MainPipe pipe)
+		{
+			// An output feeds at most one path; 0, which no input has, when none leaves it.
+			foreach (IDTSPath100 path in pipe.PathCollection)
+				if (path.StartPoint.ID == outputID)
+					return path.EndPoint.ID;
+			return 0;
 		}
 
 		private static IDTSComponentMetaData100 InputComponent(int id, 

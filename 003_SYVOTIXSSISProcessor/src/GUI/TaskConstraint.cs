@@ -9,11 +9,11 @@ namespace SYVOTIX.SSIS.Processor.GUI
 	/// </summary>
 	internal class TaskConstraint
 	{
-		public TaskHost Task;
+		public DtsContainer Task;
 		public PrecedenceConstraint Relation  = null;
 		public System.Collections.Generic.List<TaskConstraint> 	Children =
 			new System.Collections.Generic.List<TaskConstraint>();
 		
-		public TaskConstraint(TaskHost task) { Task = task; }
+		public TaskConstraint(DtsContainer task) { Task = task; }
 	}
 }

@@ -36,14 +36,16 @@ namespace SYVOTIX.SSIS.Processor.Network
 			
 			//Instantiate the 'BinaryReader' object.
 			Reader = new BinaryReader(MyWebResponse.GetResponseStream());
-			// Sized from the declared Content-Length; the stream holds only the bytes read.
-			ImageData = new byte[MyWebResponse.ContentLength * 2];
+			// Sized from the declared Content-Length, which is -1 when the server declares none,
+			// and grown when more bytes come; the stream holds only the bytes read.
+			ImageData = new byte[Math.Max(MyWebResponse.ContentLength * 2, 0)];
 			byte[] bByte = new byte[1]; 
 			int i=0;
 
 			// Copies one byte per read until the response stream reports its end.
 			while( Reader.Read(bByte,0,1) == 1 )
 			{	
+				if (i == ImageData.Length) Array.Resize(ref ImageData, i * 2 + 1);
 				ImageData[i] = bByte[0] ;
 				i ++ ;
 			}

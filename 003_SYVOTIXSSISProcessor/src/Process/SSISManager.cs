@@ -128,14 +128,19 @@ namespace SYVOTIX.SSIS.Processor.Process
             // Preprocess the xml: Add the child element(s) for data flow nodes.
 
             string processedXml = PackagePreprocessor.PreprocessXml(package);
-            // Transform and save the generated HTML
-            TransformationManager.Transform(processedXml, "SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt", outputFile);
+            try
+            {
+                // Transform and save the generated HTML
+                TransformationManager.Transform(processedXml, "SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt", outputFile);
 
-            // Update the visual studio solution to include generated document
-            UpdateSolution((Solution)applicationInstance.Solution, projectItem.ContainingProject, outputFile);
-
-            // Delete the temp file generated during transformation.
-            FileManager.Delete(processedXml);
+                // Update the visual studio solution to include generated document
+                UpdateSolution((Solution)applicationInstance.Solution, projectItem.ContainingProject, outputFile);
+            }
+            finally
+            {
+                // Delete the temp file generated during transformation, also when it failed.
+                FileManager.Delete(processedXml);
+            }
             // For a package "Load.dtsx" this returns
             // <directory>\Documentation\SSIS\Load.dtsx.html. It is returned even if the solution
             // update failed, since that method only logs its errors.
@@ -171,11 +176,14 @@ namespace SYVOTIX.SSIS.Processor.Process
                     pwp.PackageName = packageName;
                     pwp.ShowDialog();
                     app.PackagePassword = pwp.Password;
+                    pwp.Dispose();
                     package = app.LoadPackage(packageName, null);
                 }
                 catch
                 {
+                    // The package stays unread, so no XML is returned.
                     MessageBox.Show("Unable to decrypt package with the password provided. Try to remove encryption for documenting this package.");
+                    return string.Empty;
                 }
             }
 
@@ -189,6 +197,7 @@ namespace SYVOTIX.SSIS.Processor.Process
                 pwp.PackageName = packageName;
                 pwp.ShowDialog();
                 package.PackagePassword = pwp.Password;
+                pwp.Dispose();
             }
 
             // This is the only protection level that is refused outright. It returns an empty

@@ -32,20 +32,21 @@ namespace SYVOTIX.SSIS.Processor.Process
         /// </summary>
         internal static XslCompiledTransform Xslt
         {
-            // Compiled from xsltname on first access and cached for the life of the process. Later
-            // calls with a different name still use the first stylesheet.
+            // Compiled from xsltname on first access and cached until Transform is given another
+            // name. Only a stylesheet that loaded is kept.
             get
             {
                 if (xslt == null)
                 {
                     // Create XSL transform instance
-                    xslt = new XslCompiledTransform();
+                    XslCompiledTransform loaded = new XslCompiledTransform();
 
                     // Load the supplied XSLT
                     string content = ResourceProvider.GetResource(xsltname);
                     // The stylesheet is read from an embedded resource, so xsltname must already
                     // hold a manifest resource name.
-                    xslt.Load(new XmlTextReader(new StringReader(content)));
+                    loaded.Load(new XmlTextReader(new StringReader(content)));
+                    xslt = loaded;
                 }
                 return xslt;
             }
@@ -111,7 +112,9 @@ namespace SYVOTIX.SSIS.Processor.Process
             FileStream outputFile = null;
             try
             {
-                // Load the supplied XSLT
+                // Load the supplied XSLT; another name than the last one drops the cached one.
+                if (!string.Equals(xsltName, xsltname))
+                    xslt = null;
                 xsltname = xsltName;
 
                 // Create file stream to write output to
@@ -133,7 +136,9 @@ namespace SYVOTIX.SSIS.Processor.Process
             catch (Exception exception)
             {
                 // On failure the exception text is written into the output file, so the report
-                // shows the error. If the file was never created, this write fails and is ignored.
+                // shows the error. If the file was never created, the failure goes to the caller.
+                if (outputFile == null)
+                    throw;
                 try
                 {
                     byte[] exceptionBytes =

@@ -25,9 +25,11 @@ namespace SYVOTIX.SSIS.Processor.Resource
         {
             // The name must match a manifest resource name exactly. An unknown name gives a null
             // stream, and the StreamReader constructor then throws.
-            StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(name));
-            string code = sr.ReadToEnd();
-            return code;
+            using (StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(name)))
+            {
+                string code = sr.ReadToEnd();
+                return code;
+            }
         }
 
         // Get Resource as image.

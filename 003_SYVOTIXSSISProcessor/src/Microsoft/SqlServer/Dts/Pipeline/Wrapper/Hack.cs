@@ -113,6 +113,12 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
     public interface IDTSOutput100 : IDTSObject100
     {
         /// <summary>
+        /// Gets or sets the ID.
+        /// </summary>
+        /// <value>The ID.</value>
+        [DispId(11)]
+        int ID { [DispId(11)] get; [param: In] [DispId(11)] set; }
+        /// <summary>
         /// Gets or sets the SynchronousInputID.
         /// </summary>
         /// <value>The SynchronousInputID.</value>
@@ -140,6 +146,31 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         [DispId(-4)]
         [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
         new IEnumerator GetEnumerator();
+    }
+
+    /// <summary>
+    /// IDTSPath100
+    /// </summary>
+    /// <seealso cref="T:System.Runtime.InteropServices.ComImport" />
+    /// <seealso cref="T:System.Runtime.InteropServices.GuidAttribute" />
+    /// <seealso cref="T:System.Runtime.InteropServices.TypeIdentifierAttribute" />
+    [ComImport]
+    [TypeIdentifier]
+    [Guid("E25E234C-0F9A-4A2D-93A8-1AA097E6355C")]
+    public interface IDTSPath100 : IDTSObject100
+    {
+        /// <summary>
+        /// Gets or sets the StartPoint, the output of the upstream component.
+        /// </summary>
+        /// <value>The StartPoint.</value>
+        [DispId(101)]
+        IDTSOutput100 StartPoint { [return: MarshalAs(UnmanagedType.Interface)] [DispId(101)] get; [param: In] [param: MarshalAs(UnmanagedType.Interface)] [DispId(101)] set; }
+        /// <summary>
+        /// Gets or sets the EndPoint, the input of the downstream component.
+        /// </summary>
+        /// <value>The EndPoint.</value>
+        [DispId(102)]
+        IDTSInput100 EndPoint { [return: MarshalAs(UnmanagedType.Interface)] [DispId(102)] get; [param: In] [param: MarshalAs(UnmanagedType.Interface)] [DispId(102)] set; }
     }
 
 
