@@ -24,6 +24,10 @@ namespace SSISDocumenter.Tests
             Assert.Contains("Package Orders", page);
             Assert.Contains("Order table", page);
             Assert.True(File.Exists(Path.Combine(folder, "Styles", "style.css")));
+
+            // Another stylesheet name is not served by the one compiled before.
+            TransformationManager.TransformXml(xml, "Missing.xslt", folder);
+            Assert.Contains("ArgumentNullException", File.ReadAllText(Path.Combine(folder, "index.html")));
         }
 
         [Fact]
@@ -34,19 +38,6 @@ namespace SSISDocumenter.Tests
             TransformationManager.Transform(new XmlTextReader(new StringReader("<DTS:Executable")), TRANSFORM, output);
 
             Assert.Contains("XmlException", File.ReadAllText(output));
-        }
-
-        [Fact]
-        public void EachTransformUsesTheStylesheetItNames()
-        {
-            string folder = Packages.NewFolder();
-            string xml = File.ReadAllText(Packages.Copy(folder, "Orders.dtsx"));
-
-            TransformationManager.TransformXml(xml, TRANSFORM, folder);
-            Assert.Contains("Package Orders", File.ReadAllText(Path.Combine(folder, "index.html")));
-
-            TransformationManager.TransformXml(xml, "Missing.xslt", folder);
-            Assert.Contains("ArgumentNullException", File.ReadAllText(Path.Combine(folder, "index.html")));
         }
 
         [Fact]

@@ -62,10 +62,10 @@ namespace Microsoft.SqlServer.Dts.Runtime
         public object InnerObject { get; set; }
     }
 
-    // The containers; the tasks inside them are not read.
-    public class Sequence : DtsContainer { }
-    public class ForLoop : DtsContainer { }
-    public class ForEachLoop : DtsContainer { }
+    /// <summary>
+    /// A Sequence, For Loop or Foreach Loop container; the tasks inside it are not read.
+    /// </summary>
+    public class Container : DtsContainer { }
 
     public class Package
     {
@@ -93,15 +93,8 @@ namespace Microsoft.SqlServer.Dts.Runtime
             {
                 XmlElement pipeline = (XmlElement)element.SelectSingleNode("DTS:ObjectData/pipeline", Dtsx.Names);
                 string creationName = Dtsx.Property(element, "CreationName");
-                DtsContainer executable;
-                if (creationName == "STOCK:SEQUENCE")
-                    executable = new Sequence();
-                else if (creationName == "STOCK:FORLOOP")
-                    executable = new ForLoop();
-                else if (creationName == "STOCK:FOREACHLOOP")
-                    executable = new ForEachLoop();
-                else
-                    executable = new TaskHost { InnerObject = pipeline == null ? null : new MainPipe(pipeline) };
+                DtsContainer executable = creationName.StartsWith("STOCK:") ? new Container()
+                    : (DtsContainer)new TaskHost { InnerObject = pipeline == null ? null : new MainPipe(pipeline) };
                 executable.ID = Dtsx.Property(element, "DTSID");
                 executable.Name = Dtsx.Property(element, "ObjectName");
                 executable.Description = Dtsx.Property(element, "Description");
