@@ -34,8 +34,7 @@ namespace SYVOTIX.SSIS.Documenter
 						// Name.Contains matches every command carrying this name, so copies left
 						// by earlier registrations are deleted before the new one is added;
 						// without this, AddNamedCommand could fail on the duplicate name.
-						bool isOwnCommand = cmd.Name.Contains("SSISDocumenter");
-						if (isOwnCommand)
+						if (cmd.Name.Contains("SSISDocumenter"))
 						{
 							cmd.Delete();
 						}
@@ -44,8 +43,7 @@ namespace SYVOTIX.SSIS.Documenter
 					// The command is placed at position 1 on the "Item" context menu, the one
 					// shown for solution explorer items.
 					CommandBar commandBar = ((CommandBars)this.applicationInstance.CommandBars)["Item"];
-					bool menuMissing = commandBar == null;
-					if (menuMissing)
+					if (commandBar == null)
 					{
 						MessageBox.Show("Cannot get the Item menubar", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					}
@@ -83,13 +81,11 @@ namespace SYVOTIX.SSIS.Documenter
 		public void Exec(string CmdName, vsCommandExecOption ExecuteOption, ref object VariantIn, ref object VariantOut, ref bool Handled)
 		{
 			Handled = false;
-			bool isDefault = ExecuteOption == vsCommandExecOption.vsCommandExecOptionDoDefault;
-			if (isDefault)
+			if (ExecuteOption == vsCommandExecOption.vsCommandExecOptionDoDefault)
 			{
 				// The full name is the add-in's class path plus the short name registered in
 				// OnConnection, so both must change together.
-				bool isOwnCommand = CmdName == "SYVOTIX.SSIS.Documenter.Connect.SSISDocumenter";
-				if (isOwnCommand)
+				if (CmdName == "SYVOTIX.SSIS.Documenter.Connect.SSISDocumenter")
 				{
 					SSISManager.Instance.Process(this.applicationInstance);
 					Handled = true;
@@ -101,11 +97,9 @@ namespace SYVOTIX.SSIS.Documenter
 		{
 			try
 			{
-                bool noTextWanted = NeededText == vsCommandStatusTextWanted.vsCommandStatusTextWantedNone;
-				if (noTextWanted)
+				if (NeededText == vsCommandStatusTextWanted.vsCommandStatusTextWantedNone)
 				{
-					bool isOwnCommand = CmdName == "SYVOTIX.SSIS.Documenter.Connect.SSISDocumenter";
-					if (isOwnCommand)
+					if (CmdName == "SYVOTIX.SSIS.Documenter.Connect.SSISDocumenter")
 					{
 						UIHierarchy uiHierarchy = this.applicationInstance.ToolWindows.SolutionExplorer;
 						// Takes only the first selected item; with nothing selected GetValue(0)
@@ -115,8 +109,7 @@ namespace SYVOTIX.SSIS.Documenter
 						// Enabled for a single .dtsx file or the packages folder node, whose name
 						// starts with "SSIS Packages"; any other selection stays Supported but
 						// disabled.
-						bool isPackageSelection = selected.Name.EndsWith(".dtsx") || selected.Name.StartsWith("SSIS Packages");
-						if (isPackageSelection)
+						if (selected.Name.EndsWith(".dtsx") || selected.Name.StartsWith("SSIS Packages"))
 						{
 							StatusOption |= vsCommandStatus.vsCommandStatusEnabled;
 						}
