@@ -17,29 +17,29 @@ namespace SYVOTIX.SSIS.Processor.GUI
 		/// </summary>
 		public static DataNode CreateOverview(Package package)
 		{
-			DataNode dataNode1 = null;
-			DataNode dataNode2 = null;
+			DataNode sectionNode = null;
+			DataNode packageNode = null;
 			try
 			{
 				// The node counter is reset for each overview, and LoadNode increases it by one
 				// for every node it loads.
 				TotalRecords = 0;
-				dataNode2 = new DataNode();
+				packageNode = new DataNode();
 				LoadNode
-					((DataNode) dataNode2, package.Name, 0, 
+					(packageNode, package.Name, 0, 
 					 "containersequence.gif");
-				dataNode1 = new DataNode();
+				sectionNode = new DataNode();
 				LoadNode
-					((DataNode) dataNode1, "Connections", 10, 
+					(sectionNode, "Connections", 10, 
 					 "dstdatareader.gif");
-				dataNode2.Nodes.Add((DataNode) dataNode1);
+				packageNode.Nodes.Add(sectionNode);
 				ConnectionEnumerator connectionEnumerator = 
 					package.Connections.GetEnumerator();
 				while (connectionEnumerator.MoveNext())
 				{
 					ConnectionManager connectionManager = 
 						connectionEnumerator.Current;
-					DataNode dataNode3 = new DataNode();
+					DataNode connectionNode = new DataNode();
 					string image = ImageForConnection
 						(connectionManager.CreationName, 
 						 connectionManager.ConnectionString);
@@ -49,74 +49,70 @@ namespace SYVOTIX.SSIS.Processor.GUI
 					// "Src". Connection labels have no space before the parenthesis, unlike task
 					// and component labels.
 					string text = connectionManager.Name + 
-					              (!(!string.IsNullOrEmpty
-							  (connectionManager.Description) && 
-							 !connectionManager.Description.Equals
-								 (connectionManager.Name))
-						               ? ""
-						               : "(" + 
-						                 connectionManager.Description + 
-						                 ")");
+					              (!string.IsNullOrEmpty(connectionManager.Description) && 
+					               !connectionManager.Description.Equals(connectionManager.Name)
+						               ? "(" + connectionManager.Description + ")"
+						               : "");
 					// The connection line colour is set before LoadNode, so each connection is
 					// drawn with a DarkBlue line.
-					dataNode3.LineColor = Color.DarkBlue;
-					LoadNode((DataNode) dataNode3, text, 10, image);
-					dataNode1.Nodes.Add((DataNode) dataNode3);
+					connectionNode.LineColor = Color.DarkBlue;
+					LoadNode(connectionNode, text, 10, image);
+					sectionNode.Nodes.Add(connectionNode);
 				}
-				dataNode1 = new DataNode();
-				LoadNode((DataNode) dataNode1, "Control Flow", 3, 
+				sectionNode = new DataNode();
+				LoadNode(sectionNode, "Control Flow", 3, 
 					"transmulticast.gif");
-				dataNode2.Nodes.Add((DataNode) dataNode1);
+				packageNode.Nodes.Add(sectionNode);
 				// A null constraint makes PopulateTasks start from the root tasks.
-				PopulateTasks((DataNode) dataNode1, (TaskConstraint) null, 
+				PopulateTasks(sectionNode, null, 
 					package, 0);
-				dataNode1 = new DataNode();
-				LoadNode((DataNode) dataNode1, "Data Flows", 3, "taskdataflow.gif");
-				dataNode2.Nodes.Add((DataNode) dataNode1);
+				sectionNode = new DataNode();
+				LoadNode(sectionNode, "Data Flows", 3, "taskdataflow.gif");
+				packageNode.Nodes.Add(sectionNode);
 				// A null transform makes PopulateDataFlows start from the package's pipelines.
-				PopulateDataFlows((DataNode) dataNode1, (Transform) null, package, 
+				PopulateDataFlows(sectionNode, null, package, 
 					0);
 				// The evaluation notice is added last, so it is the final child of the package
 				// node.
 				if (!SecurityChecker.IsLicensed())
 				{
-					dataNode1 = new DataNode();
-					LoadNode((DataNode) dataNode1, 
+					sectionNode = new DataNode();
+					LoadNode(sectionNode, 
 						"Created With Evaluation Version of SSIS Documenter. Please Register at http://www.product-registration.example/.", 
 						1, "task_execute_package.bmp");
-					dataNode1.TextColor = Color.Red;
-					dataNode1.BorderColor = Color.Red;
-					dataNode1.TextFont = new Font("Courier", 10f, 
+					sectionNode.TextColor = Color.Red;
+					sectionNode.BorderColor = Color.Red;
+					sectionNode.TextFont = new Font("Courier", 10f, 
 						FontStyle.Italic, GraphicsUnit.Point);
-					dataNode2.Nodes.Add((DataNode) dataNode1);
+					packageNode.Nodes.Add(sectionNode);
 				}
 			}
 			catch (Exception)
 			{
 				throw;
 			}
-			return dataNode2;
+			return packageNode;
 		}
 
 		public static void SaveTree(string fileName, DataNode treeRoot)
 		{
 			Bitmap bitmap = null;
-			int num1 = 0;
-			int num2 = 0;
+			int width = 0;
+			int height = 0;
 			using (TreeGenerator treeGenerator = new TreeGenerator(8, 8, 24, 24))
 			{
 				// Node coordinates are set up before the image size is read from the generator.
 				treeGenerator.InitializeXYCoordinates(treeRoot);
-				num2 = treeGenerator.GetImageHeight();
-				num1 = treeGenerator.GetImageWidth();
+				height = treeGenerator.GetImageHeight();
+				width = treeGenerator.GetImageWidth();
 				// A new 32bpp ARGB bitmap starts fully transparent, so it is filled white before
 				// the nodes are drawn. This gives the GIF a solid background.
-				bitmap = new Bitmap(num1, num2, 
+				bitmap = new Bitmap(width, height, 
 					PixelFormat.Format32bppArgb);
 				Graphics graphics = Graphics.FromImage(bitmap);
 				graphics.SmoothingMode = 
 					System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-				Rectangle rect = new Rectangle(0, 0, num1, num2);
+				Rectangle rect = new Rectangle(0, 0, width, height);
 				SolidBrush brush = new SolidBrush(Color.White);
 				graphics.FillRectangle(brush, rect);
 				brush.Dispose();
@@ -456,11 +452,10 @@ namespace SYVOTIX.SSIS.Processor.GUI
 				DataNode newNode = new DataNode();
 				string image = ImageForTask(child.Task.CreationName);
 				string text = child.Task.Name +
-				              (!(!string.IsNullOrEmpty(child.Task.Description) && 
-				                 !child.Task.Description.Equals(child.Task.Name)
-				                 )
-					               ? ""
-					               : " (" + child.Task.Description + ")");
+				              (!string.IsNullOrEmpty(child.Task.Description) && 
+				               !child.Task.Description.Equals(child.Task.Name)
+					               ? " (" + child.Task.Description + ")"
+					               : "");
 				// set Connecting Node line color depending on precedenceConstraint
 				//					 (Green: Success, Red: Failure, Blue: Completion, Gray: Canceled)
 				if (child.Relation != null)
@@ -520,20 +515,17 @@ namespace SYVOTIX.SSIS.Processor.GUI
 					image = "taskdataflow.gif";
 					// A pipeline root has no component, so it shows the pipeline task's name with
 					// the data-flow icon.
-					text = (string) child.RootName;
+					text = child.RootName;
 				}
 				else
 				{
 					image = ImageForTrans
-						((string) child.Component.ComponentClassID);
-					text = (string) child.Component.Name +
-					       (!(!string.IsNullOrEmpty
-						      (child.Component.Description) && 
-						      !
-						      child.Component.Description.Equals
-							      (child.Component.Name))
-						        ? ""
-						        : " (" + child.Component.Description + ")");
+						(child.Component.ComponentClassID);
+					text = child.Component.Name +
+					       (!string.IsNullOrEmpty(child.Component.Description) && 
+					        !child.Component.Description.Equals(child.Component.Name)
+						        ? " (" + child.Component.Description + ")"
+						        : "");
 				}
 				// Data-flow connectors are always black.
 				newNode.LineColor = Color.Black;
@@ -567,9 +559,9 @@ namespace SYVOTIX.SSIS.Processor.GUI
 				if (HasParent(((DtsContainer) E).Name, package))
 					continue;
 				// its not the first record, skip it...
-				TaskConstraint taskContraint = new TaskConstraint((DtsContainer) E);
-				LoadChildren(taskContraint, package);
-				tasks.Add(taskContraint);
+				TaskConstraint taskConstraint = new TaskConstraint((DtsContainer) E);
+				LoadChildren(taskConstraint, package);
+				tasks.Add(taskConstraint);
 			}
 		}
 
@@ -660,8 +652,7 @@ namespace SYVOTIX.SSIS.Processor.GUI
 				         pipe.ComponentMetaDataCollection)
 				foreach (IDTSInput100 Input in component.InputCollection)
 				{
-					int those = Input.ID;
-					if (those.Equals(id))
+					if (Input.ID.Equals(id))
 						return component;
 				}
 			return null;
