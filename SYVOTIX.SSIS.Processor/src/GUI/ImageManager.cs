@@ -89,14 +89,14 @@ namespace SYVOTIX.SSIS.Processor.GUI
 		/// <summary>
 		/// One line per item, indented by one tab per depth, as "-Result-&gt;Name".
 		/// </summary>
-		private string PrintItems(CallItem item, int ident)
+		private string PrintItems(CallItem item, int indent)
 		{
 			string Buffer = string.Empty;
 
-			Buffer += "\r\n" + new string('\t', ident) + "-" + item.Result + "->" + item.Name + "\r\n";
+			Buffer += "\r\n" + new string('\t', indent) + "-" + item.Result + "->" + item.Name + "\r\n";
 			
 			foreach (CallItem child in item.Children)
-				Buffer += PrintItems(child, ident + 1);
+				Buffer += PrintItems(child, indent + 1);
 
 			return Buffer;
 		}

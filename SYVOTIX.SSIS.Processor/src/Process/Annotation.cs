@@ -11,7 +11,7 @@ namespace SYVOTIX.SSIS.Processor.Process
 		/// </summary>
 		public string ParseAnnotation(string buffer)
 		{
-			int headerLength = ClaculateHeaderLength(buffer);
+			int headerLength = CalculateHeaderLength(buffer);
 			
 			string Value = string.Empty;
 			
@@ -73,7 +73,7 @@ namespace SYVOTIX.SSIS.Processor.Process
 			return string.Empty;
 		}
 
-		private int ClaculateHeaderLength(string buffer)
+		private int CalculateHeaderLength(string buffer)
 		{
 			// The hex digit at index 85 counts bindings; "A" gives 90 + 10 * 2 = 110 characters.
 			byte bindingsLength = byte.Parse(buffer.Substring(85,1),System.Globalization.NumberStyles.HexNumber);

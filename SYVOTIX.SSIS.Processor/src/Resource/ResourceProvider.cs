@@ -60,10 +60,10 @@ namespace SYVOTIX.SSIS.Processor.Resource
         public static void ExtractResources(string outputFolder)
         {
             // Get the running Assembly
-            Assembly ass = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
 
             // Retrieve a list of resources in this Assembly
-            string[] resources = ass.GetManifestResourceNames();
+            string[] resources = assembly.GetManifestResourceNames();
 
             // Parse the resources
             for (int i = 0; i < resources.Length; i++)
@@ -80,7 +80,7 @@ namespace SYVOTIX.SSIS.Processor.Resource
                 string temp = FileNameFromResource(resources[i]);
 
                 // The current resource is a stream, save this
-                Stream stream = ass.GetManifestResourceStream(resources[i]);
+                Stream stream = assembly.GetManifestResourceStream(resources[i]);
                 // Every resource except the transform and the .resx and .resources entries is
                 // written out as a support file, with its path derived from the resource name.
                 FileManager.SaveFile(stream, string.Format("{0}\\{1}", outputFolder, temp));
@@ -98,15 +98,15 @@ namespace SYVOTIX.SSIS.Processor.Resource
             // "SYVOTIX.SSIS.Processor.xslt.images.logo.png" gives "xslt.images.logo.png", then the
             // extension "png", then the base name "xslt.images.logo".
             string tempResourceName = resourceName.Substring(ASSEMBLY_NAME.Length + 1);
-            string extention = tempResourceName.Substring(tempResourceName.LastIndexOf('.') + 1);
-            tempResourceName = tempResourceName.Substring(0, tempResourceName.Length - extention.Length - 1);
+            string extension = tempResourceName.Substring(tempResourceName.LastIndexOf('.') + 1);
+            tempResourceName = tempResourceName.Substring(0, tempResourceName.Length - extension.Length - 1);
             // Removes "xslt." wherever it occurs, not only at the start. In the example this
             // leaves "images.logo".
             tempResourceName = tempResourceName.Replace("xslt.", "");
             // The remaining dots become folder separators, giving "images\logo.png". Inner dots in
             // a file name therefore cannot survive.
             tempResourceName = tempResourceName.Replace('.', '\\');
-            return string.Format("{0}.{1}", tempResourceName, extention);
+            return string.Format("{0}.{1}", tempResourceName, extension);
         }
         #endregion Methods
     }
