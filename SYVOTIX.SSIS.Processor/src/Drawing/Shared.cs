@@ -70,7 +70,7 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 
 				PointF[] lines = new PointF[]{l_parentnode,l_childnode};
 
-				System.Drawing.Pen l_linecolor = new Pen(node.LineColor,(float)node.LineThickness);
+				System.Drawing.Pen l_linecolor = new Pen(node.LineColor,node.LineThickness);
 
 				l_linecolor.DashStyle = node.LineDashStyle;
 
@@ -122,7 +122,7 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 
 				PointF[] lines = new PointF[]{l_parentnode,l_node1,l_node2};
 
-				Pen l_linecolor = new Pen(node.LineColor,(float)node.LineThickness);
+				Pen l_linecolor = new Pen(node.LineColor,node.LineThickness);
 				l_linecolor.DashStyle = node.LineDashStyle;
 				g.DrawLines(l_linecolor,lines);
 
@@ -248,8 +248,8 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 			int l_h = node.TextHeight;
 			// Right and bottom edges of the text area; the corner arcs are placed at these, so the
 			// box is one arc size (10) wider than the text.
-			int l_r = System.Convert.ToInt32(l_x + l_w);
-			int l_b = System.Convert.ToInt32(l_y + l_h);
+			int l_r = l_x + l_w;
+			int l_b = l_y + l_h;
 			float l_angle = 90;
 
 			//Define top, mid and bottom rectangles
@@ -293,8 +293,8 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 
 			l_brush.Dispose();
 
-			Pen l_gradpen = new Pen(node.BorderColor,(float)1);
-			Pen l_fillpen = new Pen(l_brushcolor,(float)1);
+			Pen l_gradpen = new Pen(node.BorderColor,1);
+			Pen l_fillpen = new Pen(l_brushcolor,1);
 
 			g.DrawPath(l_gradpen,l_path);
 			l_path.Dispose();

@@ -224,7 +224,7 @@ namespace SYVOTIX.SSIS.Processor.Process
         private void CreateFolders(string dir)
         {
             // Create each folder
-            string tmp = FileManager.CreateFolder(dir, DOCUMENTATION_FOLDER);
+            FileManager.CreateFolder(dir, DOCUMENTATION_FOLDER);
         }
 
         /// <summary>

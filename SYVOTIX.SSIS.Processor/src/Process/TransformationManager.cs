@@ -105,8 +105,6 @@ namespace SYVOTIX.SSIS.Processor.Process
         private const string DEMO_MODE = "Generated with Demo Version of SSIS Documenter. Please Register.";
         public static void Transform(XmlTextReader xmlReader, string xsltName, string outputPath)
         {
-            // Create XSL transform instance
-            XslCompiledTransform transformer = new XslCompiledTransform();
             // Declared outside the try so that the catch can write into the file and the finally
             // can close it.
             FileStream outputFile = null;
@@ -143,17 +141,13 @@ namespace SYVOTIX.SSIS.Processor.Process
                 {
                     byte[] exceptionBytes =
                         Encoding.Default.GetBytes(exception.ToString());
-                    // This equals exceptionBytes.Length, since the same string and encoding are
-                    // used.
-                    int byteCount = Encoding.Default.GetByteCount(exception.ToString());
-                    outputFile.Write(exceptionBytes, 0, byteCount);
+                    outputFile.Write(exceptionBytes, 0, exceptionBytes.Length);
                 }
                 catch (Exception) { }
             }
             finally
             {
                 // Cleanup
-                transformer = null;
                 if (outputFile != null)
                 {
                     // The stream is closed whether or not the transform succeeded.

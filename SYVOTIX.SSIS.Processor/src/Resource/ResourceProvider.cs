@@ -27,8 +27,7 @@ namespace SYVOTIX.SSIS.Processor.Resource
             // stream, and the StreamReader constructor then throws.
             using (StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(name)))
             {
-                string code = sr.ReadToEnd();
-                return code;
+                return sr.ReadToEnd();
             }
         }
 
@@ -37,8 +36,7 @@ namespace SYVOTIX.SSIS.Processor.Resource
         {
             StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(name));
             // The stream is left open, as Image.FromStream needs it for the lifetime of the image.
-            Image img = System.Drawing.Image.FromStream(sr.BaseStream);
-            return img;
+            return System.Drawing.Image.FromStream(sr.BaseStream);
         }
         #endregion Properties
 
