@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using SYVOTIX.SSIS.Processor.IO;
 using SYVOTIX.SSIS.Processor.Process;
+using SYVOTIX.SSIS.Processor.Resource;
 using SYVOTIX.SSIS.Processor.Security;
 
 namespace SsisDoc
@@ -79,7 +80,7 @@ namespace SsisDoc
                                                     arguments["p"]);
 
                     TransformationManager.Transform(tmpFile,
-                        @"SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt",
+                        ResourceProvider.SSIS_TRANSFORM,
                          outputFile);
 
                     FileManager.Delete(tmpFile);
@@ -107,7 +108,7 @@ namespace SsisDoc
 
                 // now apply style sheet transformation and transform temporary file into document
                 TransformationManager.Transform(tmpFile,
-                    @"SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt",
+                    ResourceProvider.SSIS_TRANSFORM,
                      outputFile);
                 FileManager.Delete(tmpFile);
             }

@@ -131,7 +131,7 @@ namespace SYVOTIX.SSIS.Processor.Process
             try
             {
                 // Transform and save the generated HTML
-                TransformationManager.Transform(processedXml, "SYVOTIX.SSIS.Processor.xslt.SSISTransform.xslt", outputFile);
+                TransformationManager.Transform(processedXml, ResourceProvider.SSIS_TRANSFORM, outputFile);
 
                 // Update the visual studio solution to include generated document
                 UpdateSolution((Solution)applicationInstance.Solution, projectItem.ContainingProject, outputFile);
