@@ -47,7 +47,7 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 		/// </summary>
 		public void InitializeXYCoordinates(DataNode parentNode) {
 			DataNode l_node = null;
-            int l_nodeX = 0;
+            int l_nodeIndex = 0;
 			int l_XValue =	0;
 
             
@@ -85,8 +85,8 @@ namespace SYVOTIX.SSIS.Processor.Drawing
                     l_node = parentNode.Nodes[indx];
 
                     //Set the RelativeIndex of the node before retrieving the index
-                    l_nodeX = indx + 1;
-                    l_node.RelativeIndex = l_node.Parent.RelativeIndex + "." + l_nodeX.ToString(); 
+                    l_nodeIndex = indx + 1;
+                    l_node.RelativeIndex = l_node.Parent.RelativeIndex + "." + l_nodeIndex.ToString(); 
 
 					l_node.X = l_XValue;
 					l_node.Y = MaxCurrentY;

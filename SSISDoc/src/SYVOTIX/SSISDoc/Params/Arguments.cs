@@ -54,7 +54,7 @@ namespace SYVOTIX.SSISDoc.Params
 			// init variables
 			Parameters 		= new StringDictionary();
 			// read arguments and populate arguments collection as name and value pairs
-			Regex 	Spliter	= new Regex(@"^-{1,2}|^/|=|:",RegexOptions.IgnoreCase|RegexOptions.Compiled);
+			Regex 	Splitter	= new Regex(@"^-{1,2}|^/|=|:",RegexOptions.IgnoreCase|RegexOptions.Compiled);
 			// Strips one optional surrounding quote, e.g. "'My Pwd'" becomes My Pwd.
 			Regex	Remover	= new Regex(@"^['""]?(.*?)['""]?$",RegexOptions.IgnoreCase|RegexOptions.Compiled);
 			string 			Parameter = null;
@@ -63,7 +63,7 @@ namespace SYVOTIX.SSISDoc.Params
 			{
 				// After a name without a value, a word without a name prefix is that value whole,
 				// so a value such as "c:\temp" is not split at its colon.
-				Parts = Parameter != null && !Regex.IsMatch(Txt, @"^-{1,2}|^/") ? new string[] { Txt } : Spliter.Split(Txt,3);
+				Parts = Parameter != null && !Regex.IsMatch(Txt, @"^-{1,2}|^/") ? new string[] { Txt } : Splitter.Split(Txt,3);
                 switch (Parts.Length)
                 {
                     case 1: // no parameter name found
