@@ -69,11 +69,8 @@ namespace SYVOTIX.SSIS.Processor.Drawing
 					//alculate the max width th elargest one required
 					l_tcurx = l_node.X + l_node.TextWidth;
 
-					//0 less than equal to the max x value
-					if (!(l_tcurx > MaxCurrentX)) {
-					}else {
+					if (l_tcurx > MaxCurrentX) {
 						MaxCurrentX = l_tcurx;
-                        
 					}
 				}
 				// Removes the spacing added after the last child, so MaxCurrentY is the bottom of

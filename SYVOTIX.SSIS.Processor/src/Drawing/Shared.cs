@@ -338,8 +338,7 @@ namespace SYVOTIX.SSIS.Processor.Drawing
             node.TextHeight = 0;
 
 			//Check to Draw Text or not...draw it if yes
-			if (!node.DrawText) {
-			} else {
+			if (node.DrawText) {
 				if (node.Text.Trim().Length > 0) {
 					SizeF l_sizef;
 					l_sizef = graphicFunctions.MeasureString(node.Text,node.TextFont);

@@ -66,7 +66,7 @@ namespace SYVOTIX.SSIS.Processor.Drawing
                     if (MaxCurrentY == 0) MaxCurrentY = parentNode.Y;
                     if (MaxCurrentX == 0) MaxCurrentX = l_XValue;
 
-                    if (!(l_XValue <= MaxCurrentX)) MaxCurrentX = l_XValue;
+                    if (l_XValue > MaxCurrentX) MaxCurrentX = l_XValue;
 
                     if (parentNode.DrawText)
                         if (parentNode.Text.Trim().Length > 0)
