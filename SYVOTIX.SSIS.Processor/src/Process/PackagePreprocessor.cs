@@ -58,9 +58,7 @@ namespace SYVOTIX.SSIS.Processor.Process
                     Application application = new Application();
                     application.PackagePassword = password;
                   
-                    Package package = null;
-
-                    package = application.LoadPackage(Result, null);
+                    Package package = application.LoadPackage(Result, null);
 
                     package.PackagePassword = password;
                     string Xml = "";
